@@ -35,11 +35,10 @@ namespace OcrBase {
         }
 
         /// <summary>
-        /// Uses the static Character.characterTable rather than charTable, so Initialize(char[],
-        /// char[]) must run first.
+        /// The target is built against charTable, so its length and index follow the table passed.
         /// </summary>
         private void Initialize(GrayImage bmp, char c, CharactersTable charTable) {
-            Initialize(GetNeuralNetworkInput336(bmp), c, characterTable);
+            Initialize(GetNeuralNetworkInput336(bmp), c, charTable);
         }
 
         /// <summary>

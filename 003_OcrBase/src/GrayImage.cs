@@ -281,9 +281,9 @@ namespace OcrBase {
                         RGB* row = (RGB*)(scan0 + stride * y);
                         for (int x = 0; x < w; ++x) {
                             data[x + w * y] = (byte)(
-                                .114 * row[x].B +
-                                .587 * row[x].G +
-                                .299 * row[x].R);
+                                .114f * row[x].B +
+                                .587f * row[x].G +
+                                .299f * row[x].R);
                         }
                     });
                 }

@@ -91,7 +91,7 @@ namespace NeuralNetwork.CWrapped
 
                     if (n->_synapsisOut != null)
                         for (int s = 0; s < n->synapsesCount; s++)
-                            synapseWeights[l][i * n->synapsesCount] += 0.01f * (2 * (float)rand.NextDouble() - 1);
+                            synapseWeights[l][i + s * layer->count] += 0.01f * (2 * (float)rand.NextDouble() - 1);
                 }
             }
         }
