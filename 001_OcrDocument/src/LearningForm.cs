@@ -50,11 +50,11 @@ namespace OcrDocument
         //Odaberi putanju
         private void btnPath_Click(object sender, EventArgs e)
         {
-            var dlg = new OpenFileDialog();
+            var dlg = new FolderBrowserDialog();
 
             if (dlg.ShowDialog() == DialogResult.OK)
             {
-                txtPath.Text = dlg.FileName;
+                txtPath.Text = dlg.SelectedPath;
             }
 
             dlg.Dispose();
@@ -76,21 +76,26 @@ namespace OcrDocument
                 var set = sets[i];
                 string line;
 
-                while ((line = reader.ReadLine()) != null)
+                try
                 {
-                    // Each line must hold at least two space-separated fields: the first character
-                    // of field 0 is the label and field 1 is the .bmp name without extension. An
-                    // empty line throws.
-                    var lineParts = line.Split(' ');
+                    while ((line = reader.ReadLine()) != null)
+                    {
+                        // Each line must hold at least two space-separated fields: the first
+                        // character of field 0 is the label and field 1 is the .bmp name without
+                        // extension. An empty line throws.
+                        var lineParts = line.Split(' ');
 
-                    var image = new GrayImage(DATA_PATH + set + @"\" + lineParts[1] + @".bmp");
-                    charList.Add(new Character(image, lineParts[0][0], Character.characterTable) { Font = set });
-                    // Each bitmap is disposed as soon as its Character is built, so only one is
-                    // open at a time.
-                    image.Dispose();
+                        var image = new GrayImage(DATA_PATH + set + @"\" + lineParts[1] + @".bmp");
+                        charList.Add(new Character(image, lineParts[0][0], Character.characterTable) { Font = set });
+                        // Each bitmap is disposed as soon as its Character is built, so only one is
+                        // open at a time.
+                        image.Dispose();
+                    }
                 }
-
-                reader.Close();
+                finally
+                {
+                    reader.Close();
+                }
             }
 
             //Učenje
@@ -105,9 +110,9 @@ namespace OcrDocument
         //Fukcija koja se zove nakon svakog ciklusa učenja
         private void CycleDone(ref bool done)
         {
-            // stopLearning is only ever set to true, so after one Stop click every later run in
-            // this form also gets done = true.
+            // The flag is cleared once a cycle has taken it, so a Stop click ends one run only.
             done = stopLearning;
+            stopLearning = false;
 
             var error = Learning.CountError(network, characters, Character.characterTable);
 
@@ -128,6 +133,7 @@ namespace OcrDocument
         private void iCycleDone(ref bool done)
         {
             done = stopLearning;
+            stopLearning = false;
 
             // Pre-increment counts this cycle before the test, and the error is computed only on
             // cycles that save.
@@ -186,13 +192,8 @@ namespace OcrDocument
         //Generiraj liste slova za slova
         private void btnGenerateCharacterLists_Click(object sender, EventArgs e)
         {
-            // Both sets.txt files are removed before generating, so a run that fails leaves no
-            // sets list behind.
-            if (System.IO.File.Exists(DATA_PATH + @"sets.txt"))
-            {
-                System.IO.File.Delete(DATA_PATH + @"sets.txt");
-            }
-
+            // Only the i sets.txt is generated here, so only it is removed before the sets are
+            // appended to it; a run that fails leaves no i sets list behind.
             if (System.IO.File.Exists(iDATA_PATH + @"sets.txt"))
             {
                 System.IO.File.Delete(iDATA_PATH + @"sets.txt");
@@ -231,11 +232,6 @@ namespace OcrDocument
         //Generiraj slik aka slova
         private void btnGenerateCharacterImages_Click(object sender, EventArgs e)
         {      
-            if (System.IO.File.Exists(DATA_PATH + @"sets.txt"))
-            {
-                System.IO.File.Delete(DATA_PATH + @"sets.txt");
-            }
-
             if (System.IO.File.Exists(iDATA_PATH + @"sets.txt"))
             {
                 System.IO.File.Delete(iDATA_PATH + @"sets.txt");
@@ -281,21 +277,26 @@ namespace OcrDocument
                 var set = sets[i];
                 string line;
 
-                while ((line = reader.ReadLine()) != null)
+                try
                 {
-                    var lineParts = line.Split(' ');
-
-                    // Lines whose label is not in GetICharacters are skipped. Unlike the main set,
-                    // no Font is recorded here.
-                    if (icharacters.Contains(lineParts[0][0]))
+                    while ((line = reader.ReadLine()) != null)
                     {
-                        var image = new GrayImage(iDATA_PATH + set + @"\" + lineParts[1] + @".bmp");
-                        charList.Add(new Character(image, lineParts[0][0], Character.icharacterTable));
-                        image.Dispose();
+                        var lineParts = line.Split(' ');
+
+                        // Lines whose label is not in GetICharacters are skipped. Unlike the main
+                        // set, no Font is recorded here.
+                        if (icharacters.Contains(lineParts[0][0]))
+                        {
+                            var image = new GrayImage(iDATA_PATH + set + @"\" + lineParts[1] + @".bmp");
+                            charList.Add(new Character(image, lineParts[0][0], Character.icharacterTable));
+                            image.Dispose();
+                        }
                     }
                 }
-
-                reader.Close();
+                finally
+                {
+                    reader.Close();
+                }
             }
 
             //Učenje
@@ -323,8 +324,8 @@ namespace OcrDocument
                     for (var size = 0; size < 3; size++)
                     {
                         setStatus(string.Format("{0} - size {1}...", fonts[i], 20 + 8*size));
-                        // Integer percent. With 2 fonts, i = 1 and size = 0 give 300 / 6 = 50.
-                        setProgress((100*i*3+size)/(3*fonts.Length));
+                        // Integer percent. With 2 fonts, i = 1 and size = 1 give 400 / 6 = 66.
+                        setProgress(100*(i*3+size)/(3*fonts.Length));
 
                         LetterGenerator g;
 
@@ -358,6 +359,7 @@ namespace OcrDocument
 
             // Polls progressBarValue while Learn writes it through the ref parameter below.
             var th = new System.Threading.Thread(StartProgressBarUpdating);
+            progressBarUpdating = true;
             th.Start();
             Learning.Learn(network, characters, CycleDone, Character.characterTable, ref progressBarValue);
             // Clearing the flag ends the polling loop. Join can then wait up to one 1500 ms sleep.
@@ -370,9 +372,9 @@ namespace OcrDocument
         {
             if (progressBar1.InvokeRequired)
             {
-                // Invoke waits until the UI thread runs this. Because Learn occupies that thread,
-                // the bar moves only when WriteLine pumps messages.
-                progressBar1.Invoke(new SetProgressHandler(SetProgress));
+                // BeginInvoke does not wait for the UI thread, which may be in Join. Because Learn
+                // occupies that thread, the bar moves only when messages are pumped.
+                progressBar1.BeginInvoke(new SetProgressHandler(SetProgress));
                 Application.DoEvents();
             }
             else
@@ -387,8 +389,6 @@ namespace OcrDocument
 
         private void StartProgressBarUpdating()
         {
-            progressBarUpdating = true;
-
             // The value is read every 1500 ms; the default bar range 0 to 100 matches the final
             // value of 100.
             while(progressBarUpdating)
@@ -427,7 +427,7 @@ namespace OcrDocument
                     for (var size = 0; size < 3; size++)
                     {
                         setStatus(string.Format("{0} - size {1}...", fonts[i], 20 + 8 * size));
-                        setProgress((100 * i * 3 + size) / (3 * fonts.Length));
+                        setProgress(100 * (i * 3 + size) / (3 * fonts.Length));
 
                         LetterGenerator g;
 
