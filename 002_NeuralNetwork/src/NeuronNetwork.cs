@@ -297,41 +297,46 @@ namespace NeuralNetwork
             FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
             BinaryReader reader = new BinaryReader(fs);
 
-            LEARN_STEP = reader.ReadSingle();
-
-            layers = new NeuronLayer[reader.ReadInt32()];
-
-            // Reads layers last-first to match SaveToFile, so layers[l + 1] already exists.
-            for (int l = layers.Length - 1; l >= 0; l--)
+            try
             {
-                layers[l] = new NeuronLayer(reader.ReadInt32());
-                NeuronLayer layer = layers[l];
+                LEARN_STEP = reader.ReadSingle();
 
-                for (int n = 0; n < layer.NeuronCount; n++)
+                layers = new NeuronLayer[reader.ReadInt32()];
+
+                // Reads layers last-first to match SaveToFile, so layers[l + 1] already exists.
+                for (int l = layers.Length - 1; l >= 0; l--)
                 {
-                    if (l < layers.Length - 1)
-                    {
-                        NeuronLayer lp = layers[l + 1];
-                        SynapseOut[] synapses = new SynapseOut[reader.ReadInt32()];
-                        layer.Neurons[n] = new Neuron(synapses);
+                    layers[l] = new NeuronLayer(reader.ReadInt32());
+                    NeuronLayer layer = layers[l];
 
-                        for (int s = 0; s < synapses.Length; s++)
-                            synapses[s] = new SynapseOut(lp.Neurons[s], reader.ReadSingle());
-                    }
-                    else
+                    for (int n = 0; n < layer.NeuronCount; n++)
                     {
-                        layers[l].Neurons[n] = new Neuron(null);
+                        if (l < layers.Length - 1)
+                        {
+                            NeuronLayer lp = layers[l + 1];
+                            SynapseOut[] synapses = new SynapseOut[reader.ReadInt32()];
+                            layer.Neurons[n] = new Neuron(synapses);
+
+                            for (int s = 0; s < synapses.Length; s++)
+                                synapses[s] = new SynapseOut(lp.Neurons[s], reader.ReadSingle());
+                        }
+                        else
+                        {
+                            layers[l].Neurons[n] = new Neuron(null);
+                        }
                     }
                 }
+
+                // When no info was saved, the stream is at its end and an empty info is returned.
+                info = NeuralNetworkInfo.Deserialize(fs);
+
+                outputs = new float[layers[layers.Length - 1].NeuronCount];
             }
-
-            // When no info was saved, the stream is at its end and an empty info is returned.
-            info = NeuralNetworkInfo.Deserialize(fs);
-
-            outputs = new float[layers[layers.Length - 1].NeuronCount];
-
-            reader.Close();
-            fs.Close();
+            finally
+            {
+                reader.Close();
+                fs.Close();
+            }
         }
 
         /// <summary>

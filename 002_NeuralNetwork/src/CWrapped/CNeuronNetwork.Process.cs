@@ -146,31 +146,37 @@ namespace NeuralNetwork.CWrapped
             FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
             BinaryReader reader = new BinaryReader(fs);
 
-            LEARN_STEP = reader.ReadSingle();
-            AllocateLayers(reader.ReadInt32());
-
-            // Layers come last-first, so layer l + 1 exists when the synapses of layer l are made.
-            for (int l = layersCount - 1; l >= 0; l--)
+            try
             {
-                int count = reader.ReadInt32();
-                CreateLayer(l, count);
+                LEARN_STEP = reader.ReadSingle();
+                AllocateLayers(reader.ReadInt32());
 
-                if (l < layersCount - 1)
-                    for (int i = 0; i < count; i++)
-                    {
-                        // Each neuron's synapse count equals the next layer's size.
-                        int synapsesCount = reader.ReadInt32();
+                // Layers come last-first, so layer l + 1 exists when the synapses of layer l are
+                // made.
+                for (int l = layersCount - 1; l >= 0; l--)
+                {
+                    int count = reader.ReadInt32();
+                    CreateLayer(l, count);
 
-                        for (int s = 0; s < synapsesCount; s++)
-                            synapseWeights[l][i + s * count] = reader.ReadSingle();
-                    }
+                    if (l < layersCount - 1)
+                        for (int i = 0; i < count; i++)
+                        {
+                            // Each neuron's synapse count equals the next layer's size.
+                            int synapsesCount = reader.ReadInt32();
+
+                            for (int s = 0; s < synapsesCount; s++)
+                                synapseWeights[l][i + s * count] = reader.ReadSingle();
+                        }
+                }
+
+                // When no info was saved, the stream is at its end and an empty info is returned.
+                info = NeuralNetworkInfo.Deserialize(fs);
             }
-
-            // When no info was saved, the stream is at its end and an empty info is returned.
-            info = NeuralNetworkInfo.Deserialize(fs);
-
-            reader.Close();
-            fs.Close();
+            finally
+            {
+                reader.Close();
+                fs.Close();
+            }
         }
 
         /// <summary>

@@ -138,6 +138,16 @@ namespace NeuralNetwork.CWrapped
             for (int i = layersCount - 2; i >= 0; i--)
                 FreeSynapseMemory(synapseWeights[i], SSE_ALIGNED);
 
+            // Each neuron's synapse array, then each layer's neuron array; the last layer's
+            // neurons have no synapses, and freeing null does nothing.
+            for (int i = 0; i < layersCount; i++)
+            {
+                for (int n = 0; n < layers[i].count; n++)
+                    layers[i].neurons[n].Dispose();
+
+                layers[i].Dispose();
+            }
+
             Marshal.FreeHGlobal(new IntPtr(layers));
 
             disposed = true;
