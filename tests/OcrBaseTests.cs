@@ -69,11 +69,12 @@ namespace Tests
             float[] inputs = character.Inputs;
             Assert.Equal(336, inputs.Length);
             Assert.Equal(new float[] { 1, -1, -1, -1, -1, -1, 1 }, inputs.Skip(2).Take(7));
-            // Borders: left ink at x = 0 (-1), right at x = 14, top at y = 0 for the left columns only.
-            Assert.All(inputs.Skip(270).Take(16), v => Assert.InRange(v, -1.2f, -0.8f));
-            Assert.InRange(inputs[286], 1.2f * (2f * 14 / 29 - 1), 0.8f * (2f * 14 / 29 - 1));
-            Assert.InRange(inputs[302], -1.2f, -0.8f);
-            Assert.Equal(0, inputs[317]);
+            // Borders: left ink at x = 0 (-1), right at x = 14, top at y = 0 for the left columns
+            // only. 60 rows and 30 columns go into 16 bins each, split where a row straddles two.
+            Assert.All(inputs.Skip(270).Take(16), v => Assert.Equal(-1, v, 4));
+            Assert.All(inputs.Skip(286).Take(16), v => Assert.Equal(2f * 14 / 29 - 1, v, 4));
+            Assert.All(inputs.Skip(302).Take(8), v => Assert.Equal(-1, v, 4));
+            Assert.All(inputs.Skip(310).Take(8), v => Assert.Equal(0, v, 4));
             Assert.Equal(new float[] { 0.5f, 1 }, inputs.Skip(334));
             Assert.Equal(new float[] { 0, 1, 0 }, character.ExpectedValue);
 
@@ -112,6 +113,35 @@ namespace Tests
             image.Data[5] = 0;
             NonLocalDenoising.Denoise(image);
             Assert.InRange(image.Data[5], 1, 254);
+
+            // Edges come out dark whichever way the brightness changes.
+            image = Image(4, 0, 0, 255, 255, 0, 0, 255, 255, 0, 0, 255, 255);
+            ImageProcessing.EdgeDetection(image);
+            Assert.Equal(new byte[] { 255, 0, 0, 255 }, Pixels(image).Skip(4).Take(4));
+
+            // A pixel below its window's mean less one deviation turns black, in a dark area of a
+            // bright image too; the others are doubled.
+            image = new GrayImage(54, 27);
+            for (int i = 0; i < 54 * 27; i++)
+                image.Data[i] = (byte)(i % 54 < 27 ? 255 : 60);
+            image.Data[40 + 13 * 54] = 20;
+            ImageProcessing.Crop2(image);
+            Assert.Equal(0, image.Data[40 + 13 * 54]);
+            Assert.Equal(120, image.Data[39 + 13 * 54]);
+
+            // The flat block at x = 20 is the last one that fits, and the quietest.
+            image = new GrayImage(45, 25);
+            for (int i = 0; i < 45 * 25; i++)
+                image.Data[i] = (byte)(i % 45 >= 20 ? 128 : (i % 45 + i / 45) % 2 * 255);
+            double variance;
+            Assert.False(ImageProcessing.DetermineIfImageIsNoised(image, out variance));
+            Assert.Equal(0, variance, 4);
+
+            // An image smaller than a block is taken whole.
+            image = new GrayImage(20, 20);
+            image.SetAll(128);
+            Assert.False(ImageProcessing.DetermineIfImageIsNoised(image, out variance));
+            Assert.Equal(0, variance, 4);
         }
 
         static void DeleteGeneratorTestFiles()

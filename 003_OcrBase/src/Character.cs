@@ -22,8 +22,12 @@ namespace OcrBase {
         /// </summary>
         public Character(string bmpPath, char c, CharactersTable charTable) {
             GrayImage bitmap = new GrayImage(bmpPath);
-            Initialize(bitmap, c, charTable);
-            bitmap.Dispose();
+            try {
+                Initialize(bitmap, c, charTable);
+            }
+            finally {
+                bitmap.Dispose();
+            }
         }
 
         public Character(GrayImage bmp, char c, CharactersTable charTable) {
@@ -286,8 +290,12 @@ namespace OcrBase {
             for (int i = 0; i < data.Length; ++i) {
                 int reta = (int)(i / vh);
                 c--;
-                if (c == 0 && preplnujici == 0)
+                // A bin that starts on a sample boundary has (int)vh whole samples, then one that
+                // straddles its end.
+                if (c == 0 && preplnujici == 0) {
                     c = (int)vh;
+                    preplnujici = vh - (int)vh;
+                }
 
                 if (c >= 1) {
                     res[reta] += data[i];
@@ -298,9 +306,10 @@ namespace OcrBase {
                         res[reta + 1] += (1 - preplnujici) * data[i];
                     }
 
-                    c = (int)vh + 1;
-                    preplnujici = (i + 1) * vh - (int)((i + 1) * vh);
-                    if (c + preplnujici - 1 > vh) c = 1;
+                    // The next bin ends at (reta + 2) * vh: the sample there straddles it.
+                    float edge = (reta + 2) * vh;
+                    c = (int)edge - i;
+                    preplnujici = edge - (int)edge;
                 }
             }
 

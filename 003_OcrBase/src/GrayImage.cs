@@ -16,8 +16,8 @@ namespace OcrBase {
 
         /// <summary>
         /// Loads the file and converts it to one byte per pixel in unmanaged memory; the pixel
-        /// format must be 32bpp ARGB or 24bpp RGB or Convert throws, and the unmanaged buffer is
-        /// then never freed.
+        /// format must be 32bpp ARGB or 24bpp RGB or Convert throws, and the bitmap is disposed
+        /// either way.
         /// </summary>
         public GrayImage(string path) {
             Bitmap bmp = new Bitmap(path);
@@ -28,8 +28,12 @@ namespace OcrBase {
             // Buffer holds width*height bytes with no row padding, so pixel (x, y) is at x +
             // y*width throughout this class.
             this.data = (byte*)Marshal.AllocHGlobal(height * width);
-            Convert(bmp, data);
-            bmp.Dispose();
+            try {
+                Convert(bmp, data);
+            }
+            finally {
+                bmp.Dispose();
+            }
             this.allocation = MemoryAllocation.Default;
         }
 
@@ -119,9 +123,8 @@ namespace OcrBase {
         }
 
         public void Save(string path, ImageFormat format) { 
-            Bitmap bmp24bppRGB = ToBitmap24bpp();
-            bmp24bppRGB.Save(path, format);
-            bmp24bppRGB.Dispose();
+            using (Bitmap bmp24bppRGB = ToBitmap24bpp())
+                bmp24bppRGB.Save(path, format);
         }
        
         public GrayImage Clone() {
@@ -287,8 +290,10 @@ namespace OcrBase {
                         }
                     });
                 }
-                else
+                else {
+                    bmp.UnlockBits(bd);
                     throw new ArgumentException("Unsupported image format.");
+                }
             }
 
             bmp.UnlockBits(bd);

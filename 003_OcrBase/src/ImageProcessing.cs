@@ -67,10 +67,9 @@ namespace OcrBase
                         var v23 = ptr[(x + 1) + y * width];
                         var v33 = ptr[(x + 1) + (y + 1) * width];
 
-                        // Clamp drops negative responses, so only gradients of one sign in each
-                        // direction are kept; a transition of the other polarity gives 0.
-                        newBmpV.Data[x + y * width] = Clamp(v11 + 2 * v21 + v31 - v13 - 2 * v23 - v33);
-                        newBmpH.Data[x + y * width] = Clamp(v11 + 2 * v12 + v13 - v31 - 2 * v32 - v33);
+                        // The absolute response keeps transitions of either polarity.
+                        newBmpV.Data[x + y * width] = Clamp(Math.Abs(v11 + 2 * v21 + v31 - v13 - 2 * v23 - v33));
+                        newBmpH.Data[x + y * width] = Clamp(Math.Abs(v11 + 2 * v12 + v13 - v31 - 2 * v32 - v33));
                     }
                 }
                                               );
@@ -332,14 +331,14 @@ namespace OcrBase
             {
                 for (int j = 0; j < width; j++)
                 {
-                    // For j = 0 this gives width - 2 and for j = 1 it gives width - 3, which is a
-                    // wrap that skips one column rather than a true modular wrap.
-                    var x_2 = j < 2 ? (width - j - 2) : j - 2;
+                    // For j = 0 this gives width - 2 and for j = 1 it gives width - 1, a modular
+                    // wrap.
+                    var x_2 = j < 2 ? (width + j - 2) : j - 2;
                     var x_1 = j == 0 ? (width - 1) : j - 1;
                     var x1 = j == (width - 1) ? 0 : j + 1;
                     var x2 = j >= (width - 2) ? (j - width + 2) : j + 2;
 
-                    var y_2 = i < 2 ? (height - i - 2) : i - 2;
+                    var y_2 = i < 2 ? (height + i - 2) : i - 2;
                     var y_1 = i == 0 ? (height - 1) : i - 1;
                     var y1 = i == (height - 1) ? 0 : i + 1;
                     var y2 = i >= (height - 2) ? (i - height + 2) : i + 2;
@@ -405,9 +404,9 @@ namespace OcrBase
             var byteBmp = bmp.Data;
             expectedValue = 0;
             float expectedValue_2 = 0;
-            for (int i = 1; i < height; i++)
+            for (int i = 0; i < height; i++)
             {
-                for (int j = 1; j < width; j++)
+                for (int j = 0; j < width; j++)
                 {
                     var q_i_j = (float)byteBmp[i * width + j] / 255;
                     expectedValue += q_i_j;
@@ -488,11 +487,21 @@ namespace OcrBase
         public static Bitmap ResizeBitmap(Bitmap bmp, int width, int height)
         {
             Bitmap result = new Bitmap(width, height, bmp.PixelFormat);
-            using (Graphics g = Graphics.FromImage(result))
+            try
             {
-                g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                g.DrawImage(bmp, new Rectangle(0, 0, width, height), new Rectangle(0, 0, bmp.Width, bmp.Height), GraphicsUnit.Pixel);
-                g.Flush();
+                using (Graphics g = Graphics.FromImage(result))
+                {
+                    g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                    g.DrawImage(bmp, new Rectangle(0, 0, width, height), new Rectangle(0, 0, bmp.Width, bmp.Height), GraphicsUnit.Pixel);
+                    g.Flush();
+                }
+            }
+            catch
+            {
+                // An indexed format has no Graphics; the new bitmap is released before the error
+                // goes on.
+                result.Dispose();
+                throw;
             }
             return result;
         }
@@ -555,12 +564,12 @@ namespace OcrBase
             {
                 for (int j = 0; j < width; j++)
                 {
-                    var x_2 = j < 2 ? (width - j - 2) : j - 2;
+                    var x_2 = j < 2 ? (width + j - 2) : j - 2;
                     var x_1 = j == 0 ? (width - 1) : j - 1;
                     var x1 = j == (width - 1) ? 0 : j + 1;
                     var x2 = j >= (width - 2) ? (j - width + 2) : j + 2;
 
-                    var y_2 = i < 2 ? (height - i - 2) : i - 2;
+                    var y_2 = i < 2 ? (height + i - 2) : i - 2;
                     var y_1 = i == 0 ? (height - 1) : i - 1;
                     var y1 = i == (height - 1) ? 0 : i + 1;
                     var y2 = i >= (height - 2) ? (i - height + 2) : i + 2;
@@ -659,12 +668,9 @@ namespace OcrBase
                         }
                     }
                     local_i_j /= ((2 * d + 1) * (2 * d + 1));
-                    // Subtracts the square of the global mean rather than the local one, so this
-                    // is a mixed statistic and can be negative, which makes Math.Sqrt give NaN.
-                    local_var_i_j = local_var_i_j / ((2 * d + 1) * (2 * d + 1)) - expectedValue * expectedValue;
-                    // The left side is on a 0..255 scale and the right side on a 0..1 scale, so
-                    // this comparison holds only for pixel value 0.
-                    if (origBmpData[i * width + j] < local_i_j - Math.Sqrt(local_var_i_j))
+                    local_var_i_j = local_var_i_j / ((2 * d + 1) * (2 * d + 1)) - local_i_j * local_i_j;
+                    // The local statistics are on a 0..1 scale and the pixel on 0..255.
+                    if (origBmpData[i * width + j] < (local_i_j - Math.Sqrt(local_var_i_j)) * 255)
                     {
                         bmp.Data[i * width + j] = 0;
                     }
@@ -1164,10 +1170,15 @@ namespace OcrBase
             //Найдем участок с наименьшей энтропией размера 25х25
             Point minEntropyRegion = Point.Empty;
             var entropy = double.MaxValue;
-            // When the image is 25 pixels or smaller in either dimension no block is scanned, and
-            // the region stays at (0,0), which can read past the buffer.
-            for (int i = 0; i < height - 25; i += 10)
-                for (int j = 0; j < width - 25; j += 10)
+            // An image smaller than a block in either dimension is taken whole.
+            if (width < 25 || height < 25)
+            {
+                variance = GetVariance(img);
+                return variance > 0.0025;
+            }
+
+            for (int i = 0; i <= height - 25; i += 10)
+                for (int j = 0; j <= width - 25; j += 10)
                 {
                     // The histogram is cleared through native code before each block.
                     fixed (float* histFixed = histogram)
