@@ -649,8 +649,6 @@ namespace OcrBase
             var origBmp = bmp.Clone();
             var origBmpData = origBmp.Data;
 
-            float expectedValue = GetExpectedValue(bmp);
-
             const int d = 13;
             for (int i = d; i < height - d; i++)
             {
