@@ -12,7 +12,7 @@ namespace NeuralNetwork
         public string Description { get; set; }
         public int LastLearningError { get; set; }
 
-        public NeuralNetworkInfo CLone()
+        public NeuralNetworkInfo Clone()
         {
             return MemberwiseClone() as NeuralNetworkInfo;
         }

@@ -365,7 +365,7 @@ namespace NeuralNetwork
                 }
 
             // Shallow copy, which is enough because the info holds only strings and an int.
-            clone.info = info != null ? info.CLone() : null;
+            clone.info = info != null ? info.Clone() : null;
 
             return clone;
         }

@@ -284,32 +284,32 @@ namespace OcrBase {
             float[] res = new float[newSize];
 
             float vh = ((float)data.Length) / (float)newSize;
-            int c = (int)vh + 1;
-            float preplnujici = vh + 1 - c;
+            int samplesLeft = (int)vh + 1;
+            float fraction = vh + 1 - samplesLeft;
 
             for (int i = 0; i < data.Length; ++i) {
-                int reta = (int)(i / vh);
-                c--;
+                int bin = (int)(i / vh);
+                samplesLeft--;
                 // A bin that starts on a sample boundary has (int)vh whole samples, then one that
                 // straddles its end.
-                if (c == 0 && preplnujici == 0) {
-                    c = (int)vh;
-                    preplnujici = vh - (int)vh;
+                if (samplesLeft == 0 && fraction == 0) {
+                    samplesLeft = (int)vh;
+                    fraction = vh - (int)vh;
                 }
 
-                if (c >= 1) {
-                    res[reta] += data[i];
+                if (samplesLeft >= 1) {
+                    res[bin] += data[i];
                 }
                 else {
-                    res[reta] += preplnujici * data[i];
-                    if (reta < res.Length - 1) {
-                        res[reta + 1] += (1 - preplnujici) * data[i];
+                    res[bin] += fraction * data[i];
+                    if (bin < res.Length - 1) {
+                        res[bin + 1] += (1 - fraction) * data[i];
                     }
 
-                    // The next bin ends at (reta + 2) * vh: the sample there straddles it.
-                    float edge = (reta + 2) * vh;
-                    c = (int)edge - i;
-                    preplnujici = edge - (int)edge;
+                    // The next bin ends at (bin + 2) * vh: the sample there straddles it.
+                    float edge = (bin + 2) * vh;
+                    samplesLeft = (int)edge - i;
+                    fraction = edge - (int)edge;
                 }
             }
 

@@ -173,9 +173,9 @@ namespace OcrBase {
 
             byte* s1 = Data;
 
-            // gor is the top kept row, dol is one past the bottom kept row; on an all-white image
-            // both stay 0 and the result has height 0.
-            int gor = 0, dol = 0;
+            // top is the first kept row, bottom is one past the last kept row; on an all-white
+            // image both stay 0 and the result has height 0.
+            int top = 0, bottom = 0;
             bool was_white = true;
             for (int y = 0; y < this.Height; ++y) {
                 bool is_white = true;
@@ -186,23 +186,23 @@ namespace OcrBase {
                     }
                 }
 
-                // Only the first non-white row sets gor; later ones just push dol down, so white
+                // Only the first non-white row sets top; later ones just push bottom down, so white
                 // rows inside the text are kept.
                 if (was_white && is_white == false) {
-                    gor = y;
-                    dol = y + 1;
+                    top = y;
+                    bottom = y + 1;
                     was_white = false;
                 }
                 else if(is_white == false){
-                    dol = y + 1;
+                    bottom = y + 1;
                 }
             }
 
-            GrayImage result = new GrayImage(this.Width, dol - gor);
+            GrayImage result = new GrayImage(this.Width, bottom - top);
             byte* s2 = result.Data;
             for (int y = 0; y < result.Height; ++y) {
                 for (int x = 0; x < Width; ++x) {
-                    s2[x + y * result.Width] = s1[x + (y + gor) * Width];
+                    s2[x + y * result.Width] = s1[x + (y + top) * Width];
                 }
             }
 

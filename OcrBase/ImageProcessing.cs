@@ -835,7 +835,7 @@ namespace OcrBase
             denoisedBmp = (GrayImage)bmp.Clone();
             // The pointer is taken before blurring. It stays valid because Blur5x5 writes into the
             // same buffer.
-            var blureBmpData = denoisedBmp.Data;
+            var blurredBmpData = denoisedBmp.Data;
 
             Blur5x5(denoisedBmp);
             Blur5x5(denoisedBmp);
@@ -847,7 +847,7 @@ namespace OcrBase
             {
                 for (int j = 0; j < width; ++j)
                 {
-                    var tmp = (float)(bmp.Data[i * width + j] - blureBmpData[i * width + j]) / 255;
+                    var tmp = (float)(bmp.Data[i * width + j] - blurredBmpData[i * width + j]) / 255;
                     var tmp2 = tmp * tmp;
                     expectedValue += tmp;
                     variance += tmp2;
@@ -866,7 +866,7 @@ namespace OcrBase
         /// Takes the maximum over a (2*offset+1) square window. With dark text on white this thins
         /// strokes. The offset border is not touched.
         /// </summary>
-        public static unsafe void Errosion(GrayImage bmp, int offset)
+        public static unsafe void Erosion(GrayImage bmp, int offset)
         {
             var width = bmp.Width;
             var height = bmp.Height;
@@ -902,7 +902,7 @@ namespace OcrBase
         /// Takes the minimum over the window, which thickens dark strokes. It has the same offset
         /// border and uses a clone so results do not spread.
         /// </summary>
-        public static unsafe void Dillation(GrayImage bmp, int offset)
+        public static unsafe void Dilation(GrayImage bmp, int offset)
         {
             var width = bmp.Width;
             var height = bmp.Height;

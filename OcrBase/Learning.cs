@@ -38,8 +38,8 @@ namespace OcrBase {
         }
 
         public static void Learn(INeuronNetwork network, Character[] characters, LearningMessage cycleDone, CharactersTable defaultTable) {
-            int temp_res = 0;
-            Learn(network, characters, cycleDone, defaultTable, ref temp_res);  
+            int progress = 0;
+            Learn(network, characters, cycleDone, defaultTable, ref progress);  
         }
 
         /// <summary>
@@ -52,22 +52,22 @@ namespace OcrBase {
             for (int a = 0; a < characters.Length; ++a) {
                 // Returns -1 for a character missing from the table; that sample then always
                 // counts as an error, and GetCharacter(-1) throws.
-                int li =  defaultTable.GetCharacterIndex(characters[a].c);
+                int expectedIndex = defaultTable.GetCharacterIndex(characters[a].c);
 
                 network.Process(characters[a].Inputs);
 
-                float pist = network.OutputValues[0];
-                int pi = 0;
+                float maxOutput = network.OutputValues[0];
+                int recognizedIndex = 0;
                 for (int i = 1; i < network.OutputLayerSize; ++i) {
-                    if (network.OutputValues[i] > pist) {
-                        pist = network.OutputValues[i];
-                        pi = i;
+                    if (network.OutputValues[i] > maxOutput) {
+                        maxOutput = network.OutputValues[i];
+                        recognizedIndex = i;
                     }
                 }
 
-                if (pi != li) {
+                if (recognizedIndex != expectedIndex) {
                     count++;
-                    Console.WriteLine(defaultTable.GetCharacter(li) + " " + defaultTable.GetCharacter(pi) + "  -  " + characters[a].Font);
+                    Console.WriteLine(defaultTable.GetCharacter(expectedIndex) + " " + defaultTable.GetCharacter(recognizedIndex) + "  -  " + characters[a].Font);
                 }
             }
             return count;

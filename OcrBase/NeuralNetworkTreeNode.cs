@@ -17,7 +17,7 @@ namespace OcrBase {
             get { return childNetworks; }
         }
 
-        public CharactersTable RecongnizingCharactersTable { get; private set; }
+        public CharactersTable RecognizingCharactersTable { get; private set; }
         public char[] InputCharacters { get; private set; }
         public string FilePath { set; get; }
 
@@ -25,12 +25,12 @@ namespace OcrBase {
         private Dictionary<int, int> branchingDictionary = new Dictionary<int, int>();
 
 
-        public NeuralNetworkTreeNode(string name, INeuronNetwork network, char[] inputLetters, CharactersTable recongnizingCharacterTable, string transformSettingsPath, bool transfereSettingsIsFontDependant, string filePath) {
+        public NeuralNetworkTreeNode(string name, INeuronNetwork network, char[] inputLetters, CharactersTable recognizingCharacterTable, string transformSettingsPath, bool transformSettingsIsFontDependant, string filePath) {
             this.Network = network;
-            this.RecongnizingCharactersTable = recongnizingCharacterTable;
+            this.RecognizingCharactersTable = recognizingCharacterTable;
             this.name = name;
             this.transformSettingsPath = transformSettingsPath;
-            this.transfereSettingsIsFontDependant = transfereSettingsIsFontDependant;
+            this.transformSettingsIsFontDependant = transformSettingsIsFontDependant;
             this.InputCharacters = inputLetters;
 
             this.FilePath = filePath;
@@ -51,8 +51,8 @@ namespace OcrBase {
                 NeuralNetworkTreeResult result = new NeuralNetworkTreeResult() { Probability = maxProbability };
                 // Without a character table only the probability is set and RecognizedLetter is
                 // left at its default.
-                if (RecongnizingCharactersTable != null)
-                    result.RecognizedLetter = RecongnizingCharactersTable.GetCharacter(indexWithMaxProbability);
+                if (RecognizingCharactersTable != null)
+                    result.RecognizedLetter = RecognizingCharactersTable.GetCharacter(indexWithMaxProbability);
                 
                 return result;
             }
@@ -82,17 +82,17 @@ namespace OcrBase {
         /// The child must accept the same input vector, since Process hands the parent's input to
         /// it unchanged. A null index adds the child without any routing to it.
         /// </summary>
-        public NeuralNetworkTreeNode AddChildNetwork(string name, int? branchingTableIndex, INeuronNetwork network, char[] recognizingLetters, CharactersTable characterTable, string transformSettingsPath, bool transfereSettingsIsFontDependant, string filePath) {
+        public NeuralNetworkTreeNode AddChildNetwork(string name, int? branchingTableIndex, INeuronNetwork network, char[] recognizingLetters, CharactersTable characterTable, string transformSettingsPath, bool transformSettingsIsFontDependant, string filePath) {
             if (network.InputLayerSize != this.Network.InputLayerSize)
                 throw new ArgumentException("Input layer size of new child neural network and top neural network does not match.");
 
-            var childNetwork = new NeuralNetworkTreeNode(name, network, recognizingLetters, characterTable, transformSettingsPath, transfereSettingsIsFontDependant, filePath);
+            var childNetwork = new NeuralNetworkTreeNode(name, network, recognizingLetters, characterTable, transformSettingsPath, transformSettingsIsFontDependant, filePath);
             childNetworks.Add(childNetwork);
 
             if (branchingTableIndex != null) {
                 // Needs a parent character table; a duplicate index makes Dictionary.Add throw
                 // after the child has already been added to the list.
-                if (branchingTableIndex >= RecongnizingCharactersTable.CharactersCount)
+                if (branchingTableIndex >= RecognizingCharactersTable.CharactersCount)
                     throw new ArgumentException("Cannot create more child networks then number of recognized letters.");
 
                 branchingDictionary.Add(branchingTableIndex.Value, childNetworks.Count - 1);
@@ -117,11 +117,11 @@ namespace OcrBase {
             }
         }
 
-        private bool transfereSettingsIsFontDependant;
+        private bool transformSettingsIsFontDependant;
 
-        public bool TransfereSettingsIsFontDependant {
+        public bool TransformSettingsIsFontDependant {
             get {
-                return transfereSettingsIsFontDependant;
+                return transformSettingsIsFontDependant;
             }
         }
 

@@ -102,7 +102,7 @@ namespace Tests
 
             image.SetAll(255);
             image.Data[12] = 0;
-            ImageProcessing.Dillation(image, 1);
+            ImageProcessing.Dilation(image, 1);
             Assert.Equal(9, Pixels(image).Count(p => p == 0));
             Assert.Equal(0, image.Data[6]);
 

@@ -196,7 +196,7 @@ namespace NeuralNetwork.CWrapped
                     Native.Memcpy(clone.synapseWeights[l], synapseWeights[l], layers[l].count * layers[l + 1].count * sizeof(float));
             }
 
-            clone.info = info != null ? info.CLone() : null;
+            clone.info = info != null ? info.Clone() : null;
 
             return clone;
         }
