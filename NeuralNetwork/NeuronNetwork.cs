@@ -108,7 +108,7 @@ namespace NeuralNetwork
 
                     // Bias is fixed at -0.5 (Neuron._theta), so an input of 0.5 gives an output of
                     // exactly 0.5.
-                    n._signalOutput = Neuron.Signal(n._signalInput + -0.5f);
+                    n._signalOutput = Neuron.Signal(n._signalInput + Neuron._theta);
 
                     // Forward pass pushes this neuron's weighted output into each next-layer
                     // input; layer order guarantees those inputs are complete before they are
@@ -147,7 +147,7 @@ namespace NeuralNetwork
 
                     if (i == 0) n._signalInput = input[c];
 
-                    n._signalOutput = Neuron.Signal(n._signalInput + -0.5f);
+                    n._signalOutput = Neuron.Signal(n._signalInput + Neuron._theta);
 
                     if (n._synapsisOut != null)
                     {

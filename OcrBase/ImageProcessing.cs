@@ -103,8 +103,6 @@ namespace OcrBase
         /// </summary>
         public static unsafe void Square(GrayImage bmp)
         {
-            int width = bmp.Width;
-            int height = bmp.Height;
             NativeWrapper.Native.SquareImagePixelsSSE(bmp.Data,bmp.Width,bmp.Height);
         }
 
@@ -308,8 +306,6 @@ namespace OcrBase
         //согласно работе Мейера Денойзинг
         public static void MedianDenoise5x5(GrayImage bmp)
         {
-            var width = bmp.Width;
-            var height = bmp.Height;
             var origImage = bmp.Clone();
             MedianDenoise5x5(origImage,bmp);
             origImage.Dispose();
@@ -535,10 +531,9 @@ namespace OcrBase
                     // The reverse weights are used, so the coarsest level counts most. This is
                     // safe only because mipmaps[0] is not read again after pixel (i, j) is
                     // written.
-                    var t = reversePercentage;
                     for (int w = 0; w < mipmaps.Length; w++)
                     {
-                        pixel += t[w] * mipmaps[w].Data[((i / resize) * (width / resize)) + (j / resize)];
+                        pixel += reversePercentage[w] * mipmaps[w].Data[((i / resize) * (width / resize)) + (j / resize)];
                         resize *= 2;
                     }
                     mipmaps[0].Data[width * i + j] = (byte)(pixel);
@@ -557,8 +552,6 @@ namespace OcrBase
             var height = bmp.Height;
             var tmpImg = bmp.Clone();
             byte* tmpImgData = tmpImg.Data;
-
-            float expectedValue = GetExpectedValue(bmp);
 
             for (int i = 0; i < height; i++)
             {
@@ -692,8 +685,6 @@ namespace OcrBase
             var height = bmp.Height;
             var origBmp = bmp.Clone();
             var origBmpData = origBmp.Data;
-
-            float expectedValue = GetExpectedValue(bmp);
 
             const int d = 5;
             for (int i = d; i < height - d; i++)
@@ -832,7 +823,7 @@ namespace OcrBase
             var width = bmp.Width;
             var height = bmp.Height;
 
-            denoisedBmp = (GrayImage)bmp.Clone();
+            denoisedBmp = bmp.Clone();
             // The pointer is taken before blurring. It stays valid because Blur5x5 writes into the
             // same buffer.
             var blurredBmpData = denoisedBmp.Data;
@@ -874,8 +865,6 @@ namespace OcrBase
             var tempImage = bmp.Clone(); //сделаем копию изображения
             byte* tempImageData = tempImage.Data;
 
-            float expectedValue = GetExpectedValue(bmp);
-
             for (int i = offset; i < height - offset; i++)
             {
                 for (int j = offset; j < width - offset; j++)
@@ -909,8 +898,6 @@ namespace OcrBase
 
             var tempImage = bmp.Clone(); //сделаем копию изображения
             byte* tempImageData = tempImage.Data;
-
-            float expectedValue = GetExpectedValue(bmp);
 
             for (int i = offset; i < height - offset; i++)
             {

@@ -133,7 +133,7 @@ namespace OcrBase {
         /// Disposes this network and then, recursively, the whole subtree.
         /// </summary>
         public void Dispose() {
-            ((IDisposable)Network).Dispose();
+            Network.Dispose();
             foreach (var n in childNetworks)
                 n.Dispose();
         }

@@ -13,8 +13,8 @@ namespace OcrBase {
         /// </summary>
         static float GetDifference(float* p1, float* p2, int stride) {
             float diff = 0;
-            for (int i = -1; i < OFFSET; ++i) {
-                for (int j = -1; j < OFFSET; ++j) {
+            for (int i = -OFFSET; i < OFFSET; ++i) {
+                for (int j = -OFFSET; j < OFFSET; ++j) {
                     float dif = p1[i * stride + j] - p2[i * stride + j];
                     diff += dif * dif;
                 }
@@ -31,32 +31,31 @@ namespace OcrBase {
             int h = bmp.Height;
             byte* pixels = bmp.Data;
 
-            // Padded by one pixel on every side so the patch reads at -1 stay inside the buffer; 4
-            // bytes per float.
-            float* data = (float*)Marshal.AllocHGlobal((w + 2) * (h + 2) * 4);
+            // Padded by one pixel on every side so the patch reads at -1 stay inside the buffer.
+            float* data = (float*)Marshal.AllocHGlobal((w + 2 * OFFSET) * (h + 2 * OFFSET) * sizeof(float));
 
             PrepareData(w, h, pixels, data);
 
             int stride = w + 2 * OFFSET;
-            for (int k = 1; k < h + 1; ++k) {
-                for (int l = 1; l < w + 1; ++l) {
+            for (int k = OFFSET; k < h + OFFSET; ++k) {
+                for (int l = OFFSET; l < w + OFFSET; ++l) {
                     float b = 0;
-                    for (int m = 1; m < h + 1; ++m) {
-                        for (int n = 1; n < w + 1; ++n) {
+                    for (int m = OFFSET; m < h + OFFSET; ++m) {
+                        for (int n = OFFSET; n < w + OFFSET; ++n) {
                             b += (float)Math.Exp(-GetDifference(&data[k * stride + l], &data[m * stride + n], stride) * HR2);
                         }
                     }
 
                     float a = 0;
-                    for (int i = 1; i < h + 1; ++i) {
-                        for (int j = 1; j < w + 1; ++j) {
+                    for (int i = OFFSET; i < h + OFFSET; ++i) {
+                        for (int j = OFFSET; j < w + OFFSET; ++j) {
                             a += data[i * stride + j] * (float)Math.Exp(-GetDifference(&data[k * stride + l], &data[i * stride + j], stride) * HR2) / b;
                         }
                     }
 
                     // Writes into the source image while the whole computation reads only the
                     // float copy, so results already written do not change later pixels.
-                    bmp.Data[(k - 1) * w + l - 1] = (byte)(a * 255);
+                    bmp.Data[(k - OFFSET) * w + l - OFFSET] = (byte)(a * 255);
                 }
             }
 

@@ -16,7 +16,7 @@ namespace NeuralNetwork.CWrapped
         {
             // The neuron memory is left uninitialised; each neuron must go through CNeuron.Create
             // before use.
-            p->neurons = (CNeuron*)(void*)(IntPtr)Marshal.AllocHGlobal(neuronCount * sizeof(CNeuron));
+            p->neurons = (CNeuron*)Marshal.AllocHGlobal(neuronCount * sizeof(CNeuron));
             p->count = neuronCount;
         }
 

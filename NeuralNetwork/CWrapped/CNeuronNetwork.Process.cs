@@ -19,7 +19,7 @@ namespace NeuralNetwork.CWrapped
         void AllocateLayers(int count)
         {
             layersCount = count;
-            layers = (CNeuronLayer*)(void*)Marshal.AllocHGlobal(count * sizeof(CNeuronLayer));
+            layers = (CNeuronLayer*)Marshal.AllocHGlobal(count * sizeof(CNeuronLayer));
             synapseWeights = new float*[count];
             signalOutputs = new float*[count];
         }
@@ -46,7 +46,7 @@ namespace NeuralNetwork.CWrapped
 
             for (int i = 0; i < neuronCount; i++)
             {
-                CSynapse* synapses = (CSynapse*)(void*)Marshal.AllocHGlobal(next->count * sizeof(CSynapse));
+                CSynapse* synapses = (CSynapse*)Marshal.AllocHGlobal(next->count * sizeof(CSynapse));
                 for (int s = 0; s < next->count; s++)
                     CSynapse.Create(synapses + s, next->neurons + s);
 

@@ -104,7 +104,7 @@ namespace NeuralNetwork.CWrapped
             if (aligned)
                 return (float*)Native.AllocateAligned(synapsesCount * sizeof(float));
             else
-                return (float*)(void*)Marshal.AllocHGlobal(synapsesCount * sizeof(float));
+                return (float*)Marshal.AllocHGlobal(synapsesCount * sizeof(float));
         }
 
         internal static unsafe void FreeSynapseMemory(float* pointer, bool aligned)
