@@ -922,13 +922,13 @@ namespace OcrBase
         }
 
         //thining algorithm
-        //"Покидина Цифровая обработка текстурных изображени€, глава -Avalanine сontourlet-transform"
+        //"Покидина Цифровая обработка текстурных изображения, глава -Avalanine сontourlet-transform"
         public static unsafe void CropThinLines(GrayImage imageToProcess)
         {
             var width = imageToProcess.Width;
             var height = imageToProcess.Height;
 
-            var tempImage = imageToProcess.Clone(); //сделаем копию изображени€
+            var tempImage = imageToProcess.Clone(); //сделаем копию изображения
             byte* tempImageData = tempImage.Data;
 
             int pixel = 0;
@@ -944,7 +944,7 @@ namespace OcrBase
             {
                 for (int j = 0; j < width; ++j)
                 {
-                    //вычислим св€зность пикселей вокруг центрального
+                    //вычислим связность пикселей вокруг центрального
                     pixel = 0;
 
                     var x_1 = j == 0 ? 1 : (j - 1);
@@ -982,7 +982,7 @@ namespace OcrBase
             var width = imageToProcess.Width;
             var height = imageToProcess.Height;
 
-            var tempImage = imageToProcess.Clone(); //сделаем копию изображени€
+            var tempImage = imageToProcess.Clone(); //сделаем копию изображения
             byte* tempImageData = tempImage.Data;
 
             int pixel = 0;
