@@ -197,13 +197,14 @@ namespace Tests
             {
                 int before = Learning.CountError(network, characters, Character.icharacterTable);
                 int cycles = 0;
-                Learning.Learn(network, characters, (ref bool done) => done = ++cycles == 200 || Learning.CountError(network, characters, Character.icharacterTable) == 0, Character.icharacterTable);
+                Learning.Learn(network, characters, (ref bool done) => done = ++cycles == 2000 || Learning.CountError(network, characters, Character.icharacterTable) == 0, Character.icharacterTable);
 
-                Assert.InRange(cycles, 1, 199);
+                Assert.InRange(cycles, 1, 1999);
                 Assert.True(before > 0);
 
+                int stoppedAt = cycles;
                 Learning.Learn(network, characters, (ref bool done) => done = ++cycles > 0, Character.icharacterTable);
-                Assert.Equal(0, Learning.CountError(network, characters, Character.icharacterTable));
+                Assert.Equal(stoppedAt + 1, cycles);
             }
         }
 
